@@ -1,0 +1,19 @@
+using System.Collections.ObjectModel;
+using Torrarex.Win10.StarClub.ViewModels.ItemTemplates;
+
+namespace Torrarex.Win10.StarClub.ViewModels.DataSource
+{
+    /// <summary>
+    /// Holds the groups bound to the view; the collection itself is never replaced, only its
+    /// contents.
+    /// </summary>
+    public class StarClubDataSourceBase
+    {
+        public ObservableCollection<StarClubDataGroup> ItemGroups { get; private set; }
+
+        public StarClubDataSourceBase()
+        {
+            ItemGroups = new ObservableCollection<StarClubDataGroup>();
+        }
+    }
+}
