@@ -1,4 +1,3 @@
-using Torrarex.Win10.Core.Managers;
 using Torrarex.Win10.StarClub.Service;
 
 namespace Torrarex.Win10.StarClub.DebugModule

@@ -35,6 +35,7 @@ namespace Torrarex.Win10.StarClub.Helpers
 	public enum AnimationType
 	{
 		EarningAnimation,
-		UnlockingAnimation
+		UnlockingAnimation,
+		Stripe
 	}
 }

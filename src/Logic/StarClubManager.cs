@@ -5,8 +5,8 @@ using Torrarex.Win10.Core.Errors;
 using Torrarex.Win10.Core.Navigation;
 using Torrarex.Win10.Core.Network;
 using Torrarex.Win10.Core.Storage.Global;
-using Torrarex.Win10.Core.Storage.User;
 using Torrarex.Win10.Core.UserData;
+using Torrarex.Win10.Core.UserData.Flow;
 using Torrarex.Win10.Core.Utils;
 using Torrarex.Win10.StarClub.Helpers;
 using Torrarex.Win10.StarClub.Logic;
@@ -47,6 +47,7 @@ namespace Torrarex.Win10.StarClub.Logic
         public Type WorldPageType { get; }
         public Type PackPageType { get; set; }
         public bool IsOnStarClubPage { get; private set; }
+        internal IUserDataManager UserDataManager => userDataManager;
 
         /// <summary>
         /// Builds every service with a reference to this manager. ErrorService is created before
@@ -64,6 +65,9 @@ namespace Torrarex.Win10.StarClub.Logic
             StarClubViewProvider = starClubViewProvider;
 
             UserProgressService = new UserProgressService(this, userStorage);
+            // The host's user-data flow merges the local and cloud progress through the service.
+            userStorage.RegisterFlowExtension((IUserDataFlowExtension)UserProgressService);
+            userDataManager = userStorage;
             WorldsSettingsService = new WorldsSettingsService(this);
             DataSource = new SetupDataSource(mainPageType);
             ErrorService = new ErrorService(this, networkService, _coreExceptionHelper);
@@ -73,6 +77,7 @@ namespace Torrarex.Win10.StarClub.Logic
             // The subscription keeps IsOnStarClubPage current for every navigation of the host,
             // not only club pages.
             navigationManagerCore.Navigated += OnNavigated;
+            PreloaderService.Initialize(this);
             // Runs last, once Navigation and the other services are assigned.
             FueService.Initialize(this);
         }

@@ -5,7 +5,6 @@ using Torrarex.Win10.Core.Localization;
 using Torrarex.Win10.Core.Network;
 using Torrarex.Win10.Core.Threading;
 using Torrarex.Win10.StarClub.Logic;
-using Torrarex.Win10.Utils.CoreError;
 using Torrarex.Win10.Xaml.Toolkit.Controls;
 
 namespace Torrarex.Win10.StarClub.Service

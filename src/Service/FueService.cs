@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Torrarex.Win10.Core.Localization;
 using Torrarex.Win10.StarClub.Logic;
-using Torrarex.Win10.StarClub.Views.Pages;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 

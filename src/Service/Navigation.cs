@@ -76,7 +76,7 @@ namespace Torrarex.Win10.StarClub.Service
                 // The finish and replay callbacks are handed to the gameplay side, which reports
                 // the resulting ChallengeState through them.
                 _starClubManager.CallChallengeSelected(
-                        new StarClubChallengeEventArgs(_starClubManager.WorldsSettingsService.ActiveChallenge,
+                        new CommunicateData.StarClubChallengeEventArgs(_starClubManager.WorldsSettingsService.ActiveChallenge,
                             FinishedChallengeAction, ReplayChallangeAction,
                             _starClubManager.WorldsSettingsService.ActiveWorld.Theme,
                             _starClubManager.WorldsSettingsService.ActiveWorld.Name,
@@ -123,6 +123,7 @@ namespace Torrarex.Win10.StarClub.Service
 
         private async Task SaveLastPage(Models.LastPage lastPageData)
         {
+            await _starClubManager.UserDataManager.Save(Constants.StorageFolderFormat, Constants.LastPageFilename, lastPageData);
         }
 
         private async Task<Models.LastPage> LoadLastPage()

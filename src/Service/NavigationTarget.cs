@@ -1,6 +1,5 @@
 using Torrarex.Win10.StarClub.Helpers;
 using Torrarex.Win10.StarClub.Logic;
-using Torrarex.Win10.Utils.Logging;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 

@@ -8,15 +8,10 @@ using Torrarex.Win10.StarClub.Helpers;
 using Torrarex.Win10.StarClub.Models;
 using Torrarex.Win10.StarClub.Logic;
 using Torrarex.Win10.StarClub.Service;
-using Torrarex.Win10.StarClub.Models.ws;
 
-using Windows.Storage;
 using Torrarex.Win10.StarClub;
-using Torrarex.Win10.Core.Remote;
 
-using Torrarex.Win10.Core.Utils.Resouces;
 using Torrarex.Win10.Core.Threading;
-using Torrarex.Win10.Core.Models.Remote;
 using Torrarex.Win10.Core.Errors;
 
 

@@ -1,5 +1,4 @@
 using Windows.UI;
-using Torrarex.Win10.Core.Helpers;
 using Torrarex.Win10.Core.Mvvm;
 using Torrarex.Win10.StarClub.ViewModels.DataSource;
 using Windows.UI.Xaml;

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Threading.Tasks;
 using Torrarex.Win10.Core.Mvvm;
-using Windows.System;
 
 namespace Torrarex.Win10.StarClub.ViewModels
 {

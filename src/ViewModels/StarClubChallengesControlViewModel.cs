@@ -2,7 +2,6 @@ using System.Globalization;
 using Torrarex.Win10.Core.Audio;
 using Torrarex.Win10.Core.Input;
 using Torrarex.Win10.Core.Navigation;
-using Torrarex.Win10.Core.Services;
 using Torrarex.Win10.StarClub.Models;
 using Torrarex.Win10.StarClub.ViewModels.DataSource;
 using Torrarex.Win10.StarClub.Logic;

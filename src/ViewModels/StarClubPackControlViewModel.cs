@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Torrarex.Win10.Core.Audio;
-using Torrarex.Win10.Core.Helpers;
 using Torrarex.Win10.Core.Input;
 using Torrarex.Win10.Core.Navigation;
 using Torrarex.Win10.StarClub.Logic;

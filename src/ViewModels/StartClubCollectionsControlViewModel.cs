@@ -73,7 +73,7 @@ namespace Torrarex.Win10.StarClub.ViewModels
         {
             // With no worlds configured the screen leaves for the main page before any data source
             // is built.
-            await StarClubManager.WorldsSettingsService.LoadWorldsSettings();
+            await StarClubManager.WorldsSettingsService.LoadWorldsSettings(false);
             if (!StarClubManager.WorldsSettingsService.WorldsSettings.WorldsList.Any())
             {
                 StarClubManager.Navigation.GoMainPage();

@@ -58,10 +58,10 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
                                                                 _starClubManager.WorldsSettingsService.ActiveWorld.Id,
                                                                 _starClubManager.WorldsSettingsService.ActivePack.Id,
                                                                 challenge.Id);
-                    if (userChallengeProgress != null && userChallengeProgress.StateBeforeStart == State.Unlocked && userChallengeProgress.State == State.Completed)
+                    if (userChallengeProgress != null && userChallengeProgress.StateBeforeStart == State.NotCompleted && userChallengeProgress.State == State.Completed)
                     {
                         // Marking the progress as Completed here makes the animation play once; on
-                        // the next Init the Unlocked->Completed check fails.
+                        // the next Init the NotCompleted->Completed check fails.
                         userChallengeProgress.StateBeforeStart = State.Completed;
                         IsNeedStartAnimation = true;
                         needNewLabelAnimation = true;

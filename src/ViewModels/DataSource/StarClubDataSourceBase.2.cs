@@ -7,10 +7,8 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
     /// Holds the groups bound to the view; the collection itself is never replaced, only its
     /// contents.
     /// </summary>
-    public class StarClubDataSourceBase
+    public partial class StarClubDataSourceBase
     {
-        public ObservableCollection<StarClubDataGroup> ItemGroups { get; private set; }
-
         public StarClubDataSourceBase()
         {
             ItemGroups = new ObservableCollection<StarClubDataGroup>();

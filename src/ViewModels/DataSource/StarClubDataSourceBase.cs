@@ -7,7 +7,7 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
     /// <summary>
     /// Base class for any data sources in Star club.
     /// </summary>
-    public abstract class StarClubDataSourceBase
+    public abstract partial class StarClubDataSourceBase
     {
         /// <summary>
         /// All groups of result data source
