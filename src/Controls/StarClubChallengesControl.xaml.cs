@@ -167,12 +167,40 @@ namespace Torrarex.Win10.StarClub.Controls
         /// </summary>
         private async void OnLoaded(object sender, RoutedEventArgs e)
         {
+            _isLoaded = true;
+            RegisterRibbonFallSound(RibbonFallSound);
+            RegisterCollectStarsSound(CollectedStarsSound);
+
             await WaitControlLoaded();
 
             StartAnimationIfNeed();
             CreateAnimation();
             StopAnimation();
            
+        }
+
+        /// <summary>
+        /// Ends a running animation and unregisters the sounds; they are registered again on the
+        /// next load.
+        /// </summary>
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            StopAnimation();
+            RegisterRibbonFallSound(null);
+            RegisterCollectStarsSound(null);
+            _isLoaded = false;
+        }
+
+        /// <summary>
+        /// The grid has loaded its tiles, so the waiters of WaitControlLoaded may go on; the signal
+        /// fires once.
+        /// </summary>
+        private void OnGridViewLoaded(object sender, RoutedEventArgs e)
+        {
+            if (!_isLoadFinish)
+            {
+                DoLoadFinish();
+            }
         }
 
         /// <summary>
@@ -215,6 +243,25 @@ namespace Torrarex.Win10.StarClub.Controls
                 LoadFinish += () => completionSource.SetResult(true);
                 await completionSource.Task;
             }
+        }
+
+        /// <summary>
+        /// Builds the earning animation for the tile that StartAnimationIfNeed found: the ribbon
+        /// falls on the tile and the stars fly to the header's star. Nothing happens without a tile.
+        /// </summary>
+        private void CreateAnimation()
+        {
+            if (_tile == null)
+            {
+                return;
+            }
+
+            StarClubChallengesControlViewModel viewModel = (StarClubChallengesControlViewModel)DataContext;
+            GridViewScrollToTileItem();
+            _animation = new Animation(AnimationRoot, viewModel.StarClubManager, viewModel.AudioManager);
+            _animation.CreateEarningAnimation(_tile, _headerControl.StarImage);
+            _animation.HalfAnimationCompleted += OnRibbonHalfAnimationCompleted;
+            _animation.StarAnimationCompleted += OnStarAnimationCompleted;
         }
 
         private void GridViewScrollToTileItem()
@@ -317,8 +364,19 @@ namespace Torrarex.Win10.StarClub.Controls
             StarClubChallengesControlViewModel viewModel = (StarClubChallengesControlViewModel)DataContext;
             _headerControl = (HeaderControl) sender;
             _headerControl.Initialize(viewModel.StarClubManager, viewModel.AudioManager);
+            ChallengeDataSource model = (ChallengeDataSource)viewModel.Model;
+            model.StopHeaderAnimation -= OnStopHeaderAnimation;
+            model.StopHeaderAnimation += OnStopHeaderAnimation;
             await Task.Delay(300);
             OnPreloaderHide();
+        }
+
+        /// <summary>
+        /// A tile was tapped: the header's star burst stops with its count brought up to date.
+        /// </summary>
+        private void OnStopHeaderAnimation(object sender, EventArgs e)
+        {
+            _headerControl.StopAnimation();
         }
 
         /// <summary>

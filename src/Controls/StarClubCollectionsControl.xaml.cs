@@ -10,6 +10,7 @@ using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Markup;
 using Windows.UI.Xaml.Media;
 using Torrarex.Win10.StarClub.Helpers;
+using Torrarex.Win10.StarClub.Service;
 using Torrarex.Win10.StarClub.View.Animations;
 using Torrarex.Win10.StarClub.View.Control;
 
@@ -102,6 +103,53 @@ namespace Torrarex.Win10.StarClub.Controls
         {
             GvWorlds.SetBinding(ItemsControl.ItemsPanelProperty, new Binding {Path = new PropertyPath("ItemsPanel"), Source = this});
             _timer.Start();
+            FueService.OnFueClosed += CloseFueAction;
+            // The unlock animation plays this sound by its name, "UnlockingLockSound".
+            if (UnlockingSound != null)
+            {
+                ((ViewModels.StartClubCollectionsControlViewModel)DataContext).AudioManager.RegisterSound(UnlockingSound.Name, UnlockingSound);
+            }
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            _timer.Stop();
+            FueService.OnFueClosed -= CloseFueAction;
+            UnsubscribeEvents();
+            if (UnlockingSound != null)
+            {
+                ((ViewModels.StartClubCollectionsControlViewModel)DataContext).AudioManager.UnregisterSound(UnlockingSound.Name);
+            }
+        }
+
+        /// <summary>
+        /// An opened world's tile has loaded: an earned one sparkles from time to time, one still
+        /// to be crowned gets its crown now, or once the hint on screen is closed.
+        /// </summary>
+        private void FrameworkElement_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            var grid = (Grid)sender;
+            var item = grid.DataContext as ViewModels.ItemTemplates.SetItemTemplate;
+            if (item == null)
+            {
+                return;
+            }
+
+            if (item.State == State.Completed)
+            {
+                _earnedItems.Add(grid);
+            }
+            else if (item.State == State.CompletedWithOutAnimation)
+            {
+                if (FueService.IsFueOnScreen)
+                {
+                    _animatedItems.Add(grid);
+                }
+                else
+                {
+                    StartCrownAnimation(grid);
+                }
+            }
         }
 
         private void OnGridPointerEntered(object sender, PointerRoutedEventArgs e)
@@ -360,6 +408,17 @@ namespace Torrarex.Win10.StarClub.Controls
         private void OnGridViewItemClick(object sender, ItemClickEventArgs e)
         {
             ClickItem(e);
+        }
+
+        /// <summary>
+        /// Undoes the CoreWindow subscriptions made by ClickItem.
+        /// </summary>
+        private void UnsubscribeEvents()
+        {
+            var coreWindow = Window.Current.CoreWindow;
+            coreWindow.PointerPressed -= OnCoreWindowPointerPressed;
+            coreWindow.SizeChanged -= OnCoreWindowSizeChanged;
+            coreWindow.KeyDown -= OnCoreWindowKeyDown;
         }
 
         private void OnCoreWindowKeyDown(CoreWindow sender, KeyEventArgs e)

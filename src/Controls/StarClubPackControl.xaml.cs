@@ -6,10 +6,13 @@ using Windows.UI.Core;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
 using Windows.UI.Xaml.Media;
-using Torrarex.Win10.StarClub.Managers;
 using Torrarex.Win10.StarClub.View.Animations;
 using Torrarex.Win10.StarClub.View.Control;
 using Torrarex.Win10.StarClub.ViewModels;
+using Torrarex.Win10.StarClub.ViewModels.DataSource;
+using Torrarex.Win10.StarClub.ViewModels.ItemTemplates;
+using Torrarex.Win10.StarClub.Service;
+using Torrarex.Win10.Core.Audio;
 using Torrarex.Win10.Xaml.Toolkit;
 using Torrarex.Win10.Xaml.Toolkit.FlyoutService;
 using Torrarex.Win10.Xaml.Toolkit.Controls;
@@ -117,8 +120,19 @@ namespace Torrarex.Win10.StarClub.Controls
             _isLoaded = true;
             RegisterCrownSound(CrownAppearanceSound);
             RegisterUnlockingSound(UnlockingLockSound);
+            FueService.OnFueClosed += CloseFueAction;
 
             _timer.Start();
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            _timer.Stop();
+            FueService.OnFueClosed -= CloseFueAction;
+            UnsubscribeEvents();
+            RegisterCrownSound(null);
+            RegisterUnlockingSound(null);
+            _isLoaded = false;
         }
 
         private void OnTimerTick(object sender, object e)
@@ -196,6 +210,36 @@ namespace Torrarex.Win10.StarClub.Controls
 
         
 
+        /// <summary>
+        /// An opened pack's tile has loaded: an earned one sparkles from time to time, one still to
+        /// be crowned gets its crown now, or once the pending hint is closed.
+        /// </summary>
+        private void OnOpenedPackTileGridLoaded(object sender, RoutedEventArgs e)
+        {
+            var grid = (Grid)sender;
+            var item = grid.DataContext as SetItemTemplate;
+            if (item == null)
+            {
+                return;
+            }
+
+            if (item.State == State.Completed)
+            {
+                _earnedItems.Add(grid);
+            }
+            else if (item.State == State.CompletedWithOutAnimation)
+            {
+                if (FueService.IsFueOnScreen || FueService.IsNeedFueOnScreen)
+                {
+                    _animatedItems.Add(grid);
+                }
+                else
+                {
+                    StartCrownAnimation(grid);
+                }
+            }
+        }
+
         private void OnGridViewItemClick(object sender, ItemClickEventArgs e)
         {
             OnClickItem(e);
@@ -204,6 +248,62 @@ namespace Torrarex.Win10.StarClub.Controls
         #endregion
 
         #region Private Functions
+
+        /// <summary>
+        /// An affordable locked pack plays the unlocking animation, stars flying from the header to
+        /// the tile; then the tile's own action runs and the click sounds.
+        /// </summary>
+        private void OnClickItem(ItemClickEventArgs e)
+        {
+            object resource;
+            var viewModel = (StarClubPackControlViewModel)DataContext;
+            var clickedItem = e.ClickedItem as SetItemTemplate;
+            var container = ItemsGridView.ContainerFromItem(e.ClickedItem);
+            if (clickedItem == null)
+            {
+                return;
+            }
+
+            if (clickedItem.OnClickAction != null && clickedItem.CanBeOpened)
+            {
+                _tile = (UIElement)container;
+                _animation = new Animation(AnimationRoot, viewModel.StarClubManager, viewModel.AudioManager);
+                if (_tile != null)
+                {
+                    // Any pointer press, window resize or key press cuts the unlocking animation
+                    // short.
+                    var coreWindow = Window.Current.CoreWindow;
+                    coreWindow.PointerPressed += OnCoreWindowPointerPressed;
+                    coreWindow.SizeChanged += OnCoreWindowSizeChanged;
+                    coreWindow.KeyDown += OnCoreWindowKeyDown;
+
+                    _unlockAnimationStarted = false;
+                    _animation.CreateUnlockingAnimation(_headerControl.StarImage, _tile);
+                    _animation.HalfAnimationCompleted += AnimationHalfAnimationCompleted;
+                    _animation.StarAnimationCompleted += AnimationStarAnimationCompleted;
+                }
+            }
+
+            if (Resources.TryGetValue("CustomFlyoutPresenter", out resource) && resource != null)
+            {
+                ((PackDataSource)viewModel.Model).ShowFlyoutAction =
+                    msg => FlyoutService.ShowFlyout((FrameworkElement)container, msg, FlyoutService.DefaultDuration)
+                                        .FlyoutPresenterStyle = resource as Style;
+            }
+            clickedItem.OnClickAction(container);
+            viewModel.AudioManager.PlaySound(CommonSounds.ButtonClick);
+        }
+
+        /// <summary>
+        /// Undoes the CoreWindow subscriptions made by OnClickItem.
+        /// </summary>
+        private void UnsubscribeEvents()
+        {
+            var coreWindow = Window.Current.CoreWindow;
+            coreWindow.PointerPressed -= OnCoreWindowPointerPressed;
+            coreWindow.SizeChanged -= OnCoreWindowSizeChanged;
+            coreWindow.KeyDown -= OnCoreWindowKeyDown;
+        }
 
         private void RegisterCrownSound(MediaElement mediaElement)
         {

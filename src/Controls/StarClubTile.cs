@@ -198,6 +198,46 @@ namespace Torrarex.Win10.StarClub.Controls
         #region Methods
 
         /// <summary>
+        /// Fetches the template's parts, listens for taps on the layout root, then shows the values
+        /// set before the template was applied.
+        /// </summary>
+        protected override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+
+            if (_layout != null)
+            {
+                _layout.Tapped -= OnLayoutTapped;
+            }
+
+            _layout = GetRequiredTemplatePart<UIElement>(LayoutRootPartName);
+            _collectionsNumber = GetRequiredTemplatePart<Run>(CollectionsNumberPartName);
+            _collectionsCompleted = GetRequiredTemplatePart<Run>(CollectionsCompletedPartName);
+            _title = GetTemplateChild(TileTitlePartName) as TextBlock;
+            _starsNumber = GetRequiredTemplatePart<TextBlock>(StarsNumberPartName);
+            _stickerTextBlock = GetRequiredTemplatePart<TextBlock>(StickerTextBlockPartName);
+
+            _layout.Tapped += OnLayoutTapped;
+
+            OnTitleChanged(GetValue(TitleProperty) as string);
+            SetStarsEarnedNumber(StarsEarned);
+            _stickerTextBlock.Text = GetValue(StickerTextProperty) as string ?? string.Empty;
+            OnCollectionsInfoChanged(CollectionsCompleted, GetValue(CollectionsCompletedTitleProperty) as string);
+            UpdateVisualState(false);
+        }
+
+        private T GetRequiredTemplatePart<T>(string name) where T : DependencyObject
+        {
+            var part = GetTemplateChild(name) as T;
+            if (part == null)
+            {
+                throw new MissingTemplatePartException(typeof(T), name);
+            }
+
+            return part;
+        }
+
+        /// <summary>
         /// Returns one state per group, comma separated, e.g.
         /// "NormalState,NewBadgeVisible,StatisticVisible,StarsHidden" when the badge is on,
         /// collections is 3 and stars is -1.

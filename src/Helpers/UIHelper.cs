@@ -10,7 +10,7 @@ namespace Torrarex.Win10.StarClub.Helpers
         /// Depth-first search of the visual tree for the first descendant of type T, returning null
         /// if none matches. The parent itself is never tested.
         /// </summary>
-        public static T FindChild<T>(DependencyObject parent, string childName) where T : DependencyObject
+        public static T FindChild<T>(this DependencyObject parent, string childName) where T : DependencyObject
         {
             // Confirm parent is valid. 
             if (parent == null)

@@ -1,5 +1,6 @@
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Media.Animation;
 using Torrarex.Win10.StarClub.ViewModels;
 using System;
 using Torrarex.Win10.StarClub.Helpers;
@@ -59,5 +60,17 @@ namespace Torrarex.Win10.StarClub.View.Animations
         }
         #endregion
 
+        #region Private methods
+
+        /// <summary>
+        /// Detaches itself from the storyboard that ended, so a star reports its end once per start.
+        /// </summary>
+        private void SbAwardCompleted(object sender, object e)
+        {
+            ((Storyboard)sender).Completed -= SbAwardCompleted;
+            OnAnimationCompleted();
+        }
+
+        #endregion
     }
 }

@@ -1,5 +1,6 @@
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Media.Animation;
 using Torrarex.Win10.StarClub.ViewModels;
 using System;
 using Torrarex.Win10.StarClub.Helpers;
@@ -60,6 +61,30 @@ namespace Torrarex.Win10.StarClub.View.Animations
                 sbUnlockSecondHalfSimple.SkipToFill();
             }
 
+        }
+        #endregion
+
+        #region Private methods
+
+        /// <summary>
+        /// The first half has ended: reports the half cycle and flies on with the matching second
+        /// half.
+        /// </summary>
+        private void SbUnlockOnCompleted(object sender, object e)
+        {
+            var firstHalf = (Storyboard)sender;
+            firstHalf.Completed -= SbUnlockOnCompleted;
+            HalfCycleAnimationCompleted?.Invoke(this, EventArgs.Empty);
+
+            var secondHalf = firstHalf == sbUnlockFirstHalf ? sbUnlockSecondHalf : sbUnlockSecondHalfSimple;
+            secondHalf.Completed += SbUnlockSecondHalfOnCompleted;
+            secondHalf.Begin();
+        }
+
+        private void SbUnlockSecondHalfOnCompleted(object sender, object e)
+        {
+            ((Storyboard)sender).Completed -= SbUnlockSecondHalfOnCompleted;
+            OnAnimationCompleted();
         }
         #endregion
     }

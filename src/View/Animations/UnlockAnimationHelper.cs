@@ -3,6 +3,7 @@ using Torrarex.Win10.StarClub.Helpers;
 using Torrarex.Win10.StarClub.View;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Torrarex.Win10.Xaml.Toolkit.Controls;
 
 namespace Torrarex.Win10.StarClub.View.Animations
 {
@@ -43,6 +44,16 @@ namespace Torrarex.Win10.StarClub.View.Animations
             {
                 return;
             }
+
+            var animator = _tile.FindChild<SpriteAnimator>("unlockSprite");
+            if (animator == null)
+            {
+                return;
+            }
+
+            animator.Visibility = Visibility.Visible;
+            animator.AnimationCompleted += SpriteOnAnimationEnd;
+            animator.Start();
         }
 
         /// <summary>

@@ -41,8 +41,8 @@ namespace Torrarex.Win10.StarClub.View.Control
         {
             // One bitmap is shared by every star instead of being loaded once per star.
             var image = new BitmapImage(_starImagePath);
-            // Stars are appended and never cleared, so a second Loaded on the same instance adds
-            // another full row after the first.
+            // Stars are appended here and cleared in OnUnloaded, so a strip loaded again shows one
+            // row.
             for (var i = 0; i < Difficulty; i++)
             {
                 var starControl = new Image
@@ -58,6 +58,11 @@ namespace Torrarex.Win10.StarClub.View.Control
                 // The 2-pixel left margin on each star spaces them apart, including the first.
                 spStars.Children.Add(starControl);
             }
+        }
+
+        public void OnUnloaded(object sender, RoutedEventArgs routedEventArgs)
+        {
+            spStars.Children.Clear();
         }
     }
 }

@@ -7,8 +7,9 @@ namespace Torrarex.Win10.StarClub.View.Control
     using ViewModels;
     using Logic;
     using Torrarex.Win10.Core.Audio;
+    using Torrarex.Win10.StarClub.Controls;
 
-    public sealed partial class HeaderControl : UserControl
+    public sealed partial class HeaderControl : UserControl, IHeaderControl
     {
         HeaderPanelViewModel _model;        
         IStarClubManager       _starClubManager;
@@ -22,7 +23,20 @@ namespace Torrarex.Win10.StarClub.View.Control
         /// </summary>
         public HeaderControl()
         {
+            // Wired here, since InitializeComponent runs only in Initialize, which the club's
+            // screens call once they hear HeaderLoaded.
+            this.Loaded += (sender, e) => this.HeaderLoaded?.Invoke(this, e);
         }
+
+        /// <summary>
+        /// Raised with the header as sender once it has loaded.
+        /// </summary>
+        public event RoutedEventHandler HeaderLoaded;
+
+        /// <summary>
+        /// The height the header takes on the page.
+        /// </summary>
+        public double HeaderHeight => this.ActualHeight;
 
         /// <summary>
         /// Initializes the header
