@@ -107,7 +107,7 @@ namespace StarClubExample
 
         private static void PrintTiles(CollectionViewModelBase screen)
         {
-            Console.WriteLine($"{screen.Header} stars: {screen.StarStatistic}");
+            Console.WriteLine(screen.StarStatistic == null ? screen.Header : $"{screen.Header} stars: {screen.StarStatistic}");
             foreach (var group in screen.Model.ItemGroups)
             {
                 Console.WriteLine($" [{group.Title ?? group.UniqueId}]");

@@ -1,5 +1,5 @@
-// Replacement, written for this build, of the error types of the maker's Core library (not to be
-// had here): an exception that carries a CoreError code.
+// Stand-in (a replacement written for this build) for the error types of the maker's Core library
+// (not to be had here): an exception that carries a CoreError code.
 using System;
 
 namespace Torrarex.Win10.Core.Errors

@@ -1,5 +1,5 @@
-// Replacement, written for this build, of the maker's Core retry helper (not to be had here): runs
-// an action and, on a CoreException, asks the host's dialog whether to try again.
+// Stand-in (a replacement written for this build) for the maker's Core retry helper (not to be had
+// here): runs an action and, on a CoreException, asks the host's dialog whether to try again.
 using System;
 using System.Threading.Tasks;
 

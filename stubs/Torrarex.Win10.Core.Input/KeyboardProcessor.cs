@@ -1,5 +1,5 @@
-// Replacement, written for this build, of the maker's Core keyboard processor (not to be had
-// here): the host reports its back key through it.
+// Stand-in (a replacement written for this build) for the maker's Core keyboard processor (not to
+// be had here): the host reports its back key through it.
 using System;
 
 namespace Torrarex.Win10.Core.Input

@@ -1,5 +1,6 @@
-// Replacement, written for this build, of the maker's Core localization (not to be had here): reads
-// the library's Strings/<culture>/Resources.resw beside the program, en-US when the culture has none.
+// Stand-in (a replacement written for this build) for the maker's Core localization (not to be had
+// here): reads the library's Strings/<culture>/Resources.resw beside the program, en-US when the
+// culture has none.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

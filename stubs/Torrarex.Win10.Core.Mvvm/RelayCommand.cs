@@ -1,4 +1,5 @@
-// Replacement, written for this build, of the maker's Core relay command (not to be had here).
+// Stand-in (a replacement written for this build) for the maker's Core relay command (not to be had
+// here).
 using System;
 using System.Windows.Input;
 

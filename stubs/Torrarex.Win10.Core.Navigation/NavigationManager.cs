@@ -1,5 +1,5 @@
-// Replacement, written for this build, of the maker's Core navigation (not to be had here): there
-// is no frame, so navigating creates the page object and reports it.
+// Stand-in (a replacement written for this build) for the maker's Core navigation (not to be had
+// here): there is no frame, so navigating creates the page object and reports it.
 using System;
 using System.Collections.Generic;
 

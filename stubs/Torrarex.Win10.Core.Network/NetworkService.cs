@@ -1,5 +1,5 @@
-// Replacement, written for this build, of the maker's Core network service (not to be had here):
-// reports this machine's network state.
+// Stand-in (a replacement written for this build) for the maker's Core network service (not to be
+// had here): reports this machine's network state.
 using System;
 using System.Net.NetworkInformation;
 

@@ -1,5 +1,5 @@
-// Replacement, written for this build, of the maker's Core global storage (not to be had here):
-// the host's read-only data, kept in a folder as <root>/<group>/<id>/<path>.
+// Stand-in (a replacement written for this build) for the maker's Core global storage (not to be
+// had here): the host's read-only data, kept in a folder as <root>/<group>/<id>/<path>.
 using System.IO;
 using System.Threading.Tasks;
 using Torrarex.Win10.Core.Errors;

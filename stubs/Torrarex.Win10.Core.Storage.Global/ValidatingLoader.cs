@@ -1,5 +1,5 @@
-// Replacement, written for this build, of the maker's Core validating loader (not to be had here):
-// finds a JSON file through the global storage, reads it and validates it.
+// Stand-in (a replacement written for this build) for the maker's Core validating loader (not to be
+// had here): finds a JSON file through the global storage, reads it and validates it.
 using System;
 using System.Diagnostics;
 using System.IO;

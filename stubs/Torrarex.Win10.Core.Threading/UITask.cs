@@ -1,5 +1,5 @@
-// Replacement, written for this build, of the maker's Core UI-thread helper (not to be had here):
-// there is no UI thread here, so the work runs on the caller's thread.
+// Stand-in (a replacement written for this build) for the maker's Core UI-thread helper (not to be
+// had here): there is no UI thread here, so the work runs on the caller's thread.
 using System;
 using System.Threading.Tasks;
 

@@ -1,5 +1,5 @@
-// Replacement, written for this build, of the maker's Core user-data flow contract (not to be had
-// here): an extension lists its files and merges their local and cloud copies.
+// Stand-in (a replacement written for this build) for the maker's Core user-data flow contract (not
+// to be had here): an extension lists its files and merges their local and cloud copies.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

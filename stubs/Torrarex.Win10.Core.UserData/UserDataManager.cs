@@ -1,6 +1,6 @@
-// Replacement, written for this build, of the maker's Core user-data manager (not to be had here):
-// the player's data in a local folder, with a second "cloud" copy in another folder for the files
-// that a registered flow extension lists.
+// Stand-in (a replacement written for this build) for the maker's Core user-data manager (not to be
+// had here): the player's data in a local folder, with a second "cloud" copy in another folder for
+// the files that a registered flow extension lists.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
-// Replacement, written for this build, of the maker's Utils property validation (not to be had
-// here): remembers which [MustBe] properties of an entity were set.
+// Stand-in (a replacement written for this build) for the maker's Utils property validation (not to
+// be had here): remembers which [MustBe] properties of an entity were set.
 using System;
 using System.Collections.Generic;
 using System.Linq;
