@@ -101,7 +101,7 @@ namespace Torrarex.Win10.StarClub.Tests.Helpers
         public StarClubManager Build(string localFolder = "local")
         {
             Manager = new StarClubManager(
-                new FolderUserDataManager(Path.Combine(_root, localFolder), Path.Combine(_root, "cloud")),
+                PlayerData(localFolder),
                 new FolderGlobalStorage(Path.Combine(_root, "data")),
                 new CoreExceptionHelper(Dialog), NavigationManager, Views, Network,
                 typeof(MainPage), typeof(ClubPage), typeof(ClubPage));
@@ -125,12 +125,12 @@ namespace Torrarex.Win10.StarClub.Tests.Helpers
         /// </summary>
         public Task WriteProgress<T>(string fileName, T data)
         {
-            return new FolderUserDataManager(Path.Combine(_root, "local"), Path.Combine(_root, "cloud")).Save(Constants.StorageFolderFormat, fileName, data);
+            return PlayerData().Save(Constants.StorageFolderFormat, fileName, data);
         }
 
         public Task<T> ReadProgress<T>(string fileName) where T : class
         {
-            return new FolderUserDataManager(Path.Combine(_root, "local"), Path.Combine(_root, "cloud")).Load<T>(Constants.StorageFolderFormat, fileName);
+            return PlayerData().Load<T>(Constants.StorageFolderFormat, fileName);
         }
 
         /// <summary>
@@ -165,6 +165,15 @@ namespace Torrarex.Win10.StarClub.Tests.Helpers
             {
                 Directory.Delete(_root, true);
             }
+        }
+
+        /// <summary>
+        /// The player's data of a device; with no flow extension registered it reads and writes
+        /// the local copy alone.
+        /// </summary>
+        private FolderUserDataManager PlayerData(string localFolder = "local")
+        {
+            return new FolderUserDataManager(Path.Combine(_root, localFolder), Path.Combine(_root, "cloud"));
         }
 
         private async Task<bool> Dialog(string header, string message, string image)
