@@ -186,8 +186,12 @@ namespace Torrarex.Win10.StarClub.Controls
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
             StopAnimation();
-            RegisterRibbonFallSound(null);
-            RegisterCollectStarsSound(null);
+            // The page may have cleaned the view model up already, taking its AudioManager.
+            if ((DataContext as StarClubChallengesControlViewModel)?.AudioManager != null)
+            {
+                RegisterRibbonFallSound(null);
+                RegisterCollectStarsSound(null);
+            }
             _isLoaded = false;
         }
 
@@ -247,11 +251,12 @@ namespace Torrarex.Win10.StarClub.Controls
 
         /// <summary>
         /// Builds the earning animation for the tile that StartAnimationIfNeed found: the ribbon
-        /// falls on the tile and the stars fly to the header's star. Nothing happens without a tile.
+        /// falls on the tile and the stars fly to the header's star. Nothing happens without a tile,
+        /// or before the header has loaded.
         /// </summary>
         private void CreateAnimation()
         {
-            if (_tile == null)
+            if (_tile == null || _headerControl == null)
             {
                 return;
             }

@@ -116,9 +116,11 @@ namespace Torrarex.Win10.StarClub.Controls
             _timer.Stop();
             FueService.OnFueClosed -= CloseFueAction;
             UnsubscribeEvents();
-            if (UnlockingSound != null)
+            // The page may have cleaned the view model up already, taking its AudioManager.
+            var audioManager = (DataContext as ViewModels.StartClubCollectionsControlViewModel)?.AudioManager;
+            if (UnlockingSound != null && audioManager != null)
             {
-                ((ViewModels.StartClubCollectionsControlViewModel)DataContext).AudioManager.UnregisterSound(UnlockingSound.Name);
+                audioManager.UnregisterSound(UnlockingSound.Name);
             }
         }
 

@@ -130,8 +130,12 @@ namespace Torrarex.Win10.StarClub.Controls
             _timer.Stop();
             FueService.OnFueClosed -= CloseFueAction;
             UnsubscribeEvents();
-            RegisterCrownSound(null);
-            RegisterUnlockingSound(null);
+            // The page may have cleaned the view model up already, taking its AudioManager.
+            if ((DataContext as StarClubPackControlViewModel)?.AudioManager != null)
+            {
+                RegisterCrownSound(null);
+                RegisterUnlockingSound(null);
+            }
             _isLoaded = false;
         }
 

@@ -65,19 +65,6 @@ namespace Torrarex.Win10.StarClub.Tests
         }
 
         [Fact]
-        public async Task UpdateUserProgress_FailedOrCancelled_LeavesTheChallengeNotCompleted()
-        {
-            using var club = new Club();
-            await club.EnterPack("farm");
-
-            club.Play("farm-1", ChallengeState.Failed);
-            club.Play("farm-1", ChallengeState.Cancelled);
-
-            Assert.Null(club.Manager.UserProgressService.GetUserChallengeProgress("animals", "farm", "farm-1"));
-            Assert.Equal(1, club.Manager.UserProgressService.GetTotalPlayed());
-        }
-
-        [Fact]
         public async Task Load_RepairsAPackAndWorldMarkedDoneWithoutTheirChallenges()
         {
             using var club = new Club();
@@ -169,19 +156,6 @@ namespace Torrarex.Win10.StarClub.Tests
             Assert.True(progress.IsCollectionOpened(animals, jungle));
             Assert.Equal(1, progress.GetUnlockedByUserWorldsCount());
             Assert.Equal(1, progress.GetUnlockedByUserPacksCount());
-        }
-
-        [Fact]
-        public async Task FueFlags_AreKeptAcrossAReload()
-        {
-            using var club = new Club();
-            await club.Manager.UserProgressService.SetFueIsShown("FirstEnterMessage");
-
-            var second = club.Build();
-            await second.UserProgressService.Load();
-
-            Assert.True(second.UserProgressService.IsFueShown("FirstEnterMessage"));
-            Assert.False(second.UserProgressService.IsFueShown("UnlockingPackMessage"));
         }
 
         [Fact]

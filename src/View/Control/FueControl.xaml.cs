@@ -1,4 +1,5 @@
 using System;
+using Torrarex.Win10.Core.Localization;
 using Torrarex.Win10.Core.Mvvm.Commands;
 using Torrarex.Win10.Core.Popup.Base;
 using Windows.UI.Xaml;
@@ -23,6 +24,14 @@ namespace Torrarex.Win10.StarClub.View.Control
             "ButtonText", typeof(string), typeof(FueControl), new PropertyMetadata(null));
 
         private RelayCommand _closeButtonCommand;
+
+        public FueControl()
+        {
+            // Direction is set before InitializeComponent so the loaded content is laid out
+            // right-to-left from the start in RTL languages.
+            FlowDirection = LocalizationManagerBase.IsRightToLeft ? FlowDirection.RightToLeft : FlowDirection.LeftToRight;
+            InitializeComponent();
+        }
 
         /// <summary>
         /// The owner supplies this to take the control out of whatever container shows it; when it
