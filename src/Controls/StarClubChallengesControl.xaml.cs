@@ -273,13 +273,13 @@ namespace Torrarex.Win10.StarClub.Controls
         {
             // Centres the tile under the header. For example, a 1000x800 window with a 100 header
             // gives point = (-500, -300). A tile at top 900 with height 100 then gives tile.Y =
-            // 900 + 300 + 50 = 1250, which is at least 800, so the view scrolls to 450.
+            // 900 + 300 + 50 = 1250, which is at least 800, so the view scrolls down by 450.
             Point point = new Point(-Window.Current.Bounds.Width / 2, -Window.Current.Bounds.Height / 2 + HeaderMenu.HeaderHeight);
             Rect rect = _tile.TransformToVisual(Window.Current.Content).TransformBounds(new Rect(0, 0, _tile.RenderSize.Width, _tile.RenderSize.Height));
             Point tile = new Point(rect.Left - point.X + rect.Width / 2, rect.Top - point.Y + rect.Height / 2);
             if (tile.Y >= Window.Current.Bounds.Height)
             {
-                ScrollViewer.ScrollToVerticalOffset(tile.Y - Window.Current.Bounds.Height);
+                ScrollViewer.ScrollToVerticalOffset(ScrollViewer.VerticalOffset + tile.Y - Window.Current.Bounds.Height);
                 // Re-runs layout so container positions reflect the new offset before anything
                 // reads them.
                 GvChallenges.UpdateLayout();

@@ -384,7 +384,7 @@ namespace Torrarex.Win10.StarClub.Controls
                         Xaml.Toolkit.FlyoutService.FlyoutService.ShowFlyout((FrameworkElement)container, msg, Xaml.Toolkit.FlyoutService.FlyoutService.DefaultDuration)
                             .FlyoutPresenterStyle = resource as Style;
             }
-            clickedItem.OnClickAction(container);
+            clickedItem.OnClickAction?.Invoke(container);
             // The click sound plays after the item's own action has run.
             viewModel.AudioManager.PlaySound(Core.Audio.CommonSounds.ButtonClick);
         }

@@ -419,9 +419,9 @@ namespace Torrarex.Win10.StarClub.Controls
             // the overshoot. In the example, 950 - 600 = 350.
             if (tilePosition.Y >= Window.Current.Bounds.Height)
             {
-                // ScrollToVerticalOffset sets an absolute offset rather than a relative one.
-                // HeaderMenu and ScrollViewer must be set before this runs.
-                ScrollViewer.ScrollToVerticalOffset((tilePosition.Y - Window.Current.Bounds.Height));
+                // ScrollToVerticalOffset sets an absolute offset, so the overshoot is added to the
+                // current one. HeaderMenu and ScrollViewer must be set before this runs.
+                ScrollViewer.ScrollToVerticalOffset(ScrollViewer.VerticalOffset + (tilePosition.Y - Window.Current.Bounds.Height));
                 ItemsGridView.UpdateLayout();
             }
         }

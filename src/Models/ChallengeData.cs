@@ -15,13 +15,12 @@ namespace Torrarex.Win10.StarClub.Models
         public Dictionary<string, string> Data { get; set; }
 
         /// <summary>
-        /// Date is set from local time but passes through the base setter, which marks it as UTC
-        /// without converting it.
+        /// Date is set from the UTC clock, so the base setter's UTC label holds.
         /// </summary>
         public ChallengeData(Dictionary<string, string> data)
         {
             Data = data;
-            Date = DateTime.Now;
+            Date = DateTime.UtcNow;
         }
     }
 }

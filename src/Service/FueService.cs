@@ -14,6 +14,7 @@ namespace Torrarex.Win10.StarClub.Service
 
         private static UserControl _currentFueControl;
         private static IStarClubManager _starClubManager;
+        private static EventHandler _fueClosedHandler;
 
         #endregion Fields
 
@@ -146,14 +147,21 @@ namespace Torrarex.Win10.StarClub.Service
             };
 
             _starClubManager.StarClubViewProvider.FuePopupClosed += closedHandler;
+            _fueClosedHandler = closedHandler;
         }
 
         /// <summary>
-        /// Raises OnFueClosed even if no hint was showing.
+        /// Raises OnFueClosed even if no hint was showing. A hint closed here, not by the player,
+        /// stays unmarked.
         /// </summary>
         public static void CloseFue()
         {
             _currentFueControl = null;
+            if (_fueClosedHandler != null)
+            {
+                _starClubManager.StarClubViewProvider.FuePopupClosed -= _fueClosedHandler;
+                _fueClosedHandler = null;
+            }
             OnFueClosed?.Invoke();
         }
 

@@ -355,10 +355,11 @@ namespace Torrarex.Win10.StarClub.Service
                         $"{Constants.UserProgressFilename}{Constants.ArkArchiveExtention}") ??
                     new UserProgress();
             }
-            catch
+            catch (Exception exception) when (!(exception is System.IO.IOException) || exception is System.IO.FileNotFoundException)
             {
                 // If the file is unreadable or missing, progress falls back to a fresh empty
-                // object rather than failing startup.
+                // object rather than failing startup. Any other I/O error goes on to the caller,
+                // so that the next save does not overwrite the file with empty progress.
                 _userProgress = new UserProgress();
             }
             // Verify must run before UpdateProgressWithOutMerge: the repair resets states, and the

@@ -96,10 +96,14 @@ namespace Torrarex.Win10.StarClub.Service
                 }
                 catch (StarClubException ex)
                 {
-                    // Only StarClubException is handled here; any other exception still clears the
-                    // loading flag in finally but raises no WorldDataLoaded event, so callers
-                    // waiting in WaitForWorldSettings keep waiting.
                     OnWorldDataLoaded(false);
+                }
+                catch (Exception)
+                {
+                    // Any other exception goes on to this caller, after the callers waiting in
+                    // WaitForWorldSettings are told that the load failed.
+                    OnWorldDataLoaded(false);
+                    throw;
                 }
                 finally
                 {
@@ -164,12 +168,13 @@ namespace Torrarex.Win10.StarClub.Service
         /// </summary>
         private async Task WaitForWorldSettings()
         {
-            // TrySetResult tolerates the event firing more than once. The handler is never
-            // removed, so each wait leaves one handler attached to WorldDataLoaded.
+            // TrySetResult tolerates the event firing more than once. The handler is removed once
+            // the wait is over.
             var complition = new TaskCompletionSource<bool>();
             EventHandler<StarClubDataLoadedEventArgs> handler = (sender, args) => complition.TrySetResult(true);
             WorldDataLoaded += handler;
             await complition.Task;
+            WorldDataLoaded -= handler;
         }
 
         private async Task<Worlds> GetWorlds(bool silent)

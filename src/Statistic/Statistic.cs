@@ -39,7 +39,9 @@ namespace Torrarex.Win10.StarClub.Statistic
         {
             if (_initialized == false)
             {
-                // Subscribes before loading so the update raised by Load is not missed.
+                // Subscribes before loading so the update raised by Load is not missed; a call made
+                // before the first update replaces the subscription rather than adding one.
+                _starClubManager.UserProgressService.UserDataUpdated -= UserProgressServiceOnUserDataUpdated;
                 _starClubManager.UserProgressService.UserDataUpdated += UserProgressServiceOnUserDataUpdated; ;
                 await _starClubManager.WorldsSettingsService.LoadWorldsSettings(true);
                 await _starClubManager.UserProgressService.Load();

@@ -111,13 +111,17 @@ namespace Torrarex.Win10.StarClub.ViewModels
 
         /// <summary>
         /// Fire-and-forget: each step re-reads StarsCount, so the count climbs by one per delay
-        /// without awaiting callers.
+        /// without awaiting callers, and stops once it has reached the stored progress.
         /// </summary>
         private async void AddStarsByTime(int count, int time)
         {
             for (var i = 0; i < count; i++)
             {
                 await Task.Delay(time);
+                if (!IsCountStarsReceiveChanged())
+                {
+                    break;
+                }
                 StarsCount = (Convert.ToInt32(StarsCount) + 1).ToString();
             }
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -74,6 +75,23 @@ namespace Torrarex.Win10.StarClub.Tests
 
             Assert.Single(club.Dialogs);
             Assert.Equal(3, settings.WorldsSettings.WorldsList.Count);
+        }
+
+        [Fact]
+        public async Task LoadWorldsSettings_ALoadThatThrows_EndsTheWaitOfTheSecondCallerToo()
+        {
+            using var club = new Club(withData: false);
+            var dialog = new TaskCompletionSource<bool>();
+            club.Answer = () => dialog.Task;
+            var settings = club.Manager.WorldsSettingsService;
+
+            var first = settings.LoadWorldsSettings(false);
+            var second = settings.LoadWorldsSettings(false);
+            dialog.SetException(new UnauthorizedAccessException("another dialog is open"));
+
+            await Assert.ThrowsAsync<UnauthorizedAccessException>(() => first);
+            Assert.Same(second, await Task.WhenAny(second, Task.Delay(5000)));
+            Assert.False(settings.IsWorldsSettingsLoaded);
         }
 
         [Fact]

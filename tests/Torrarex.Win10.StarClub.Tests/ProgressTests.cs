@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Torrarex.Win10.StarClub.Helpers;
@@ -31,6 +32,24 @@ namespace Torrarex.Win10.StarClub.Tests
             Assert.True(second.UserProgressService.IsChallengeCompleted("animals", "farm", "farm-1"));
             Assert.False(second.UserProgressService.IsChallengeCompleted("animals", "farm", "farm-2"));
             Assert.Equal(1, second.UserProgressService.GetStarsProgress());
+        }
+
+        [Fact]
+        public async Task Load_AFileInUse_FailsAndKeepsTheSavedProgress()
+        {
+            using var club = new Club();
+            await club.EnterPack("farm");
+            club.Play("farm-1");
+            await club.Manager.UserProgressService.Save();
+            var second = club.Build();
+
+            using (club.LockProgress(Constants.UserProgressFilename + Constants.ArkArchiveExtention))
+            {
+                await Assert.ThrowsAsync<IOException>(() => second.UserProgressService.Load());
+            }
+            await second.UserProgressService.Load();
+
+            Assert.True(second.UserProgressService.IsChallengeCompleted("animals", "farm", "farm-1"));
         }
 
         [Fact]

@@ -254,6 +254,40 @@ namespace Torrarex.Win10.StarClub.Tests
         }
 
         [Fact]
+        public async Task Challenges_ATitleWithoutAColonOrHostData_LeavesTheTitleEmpty()
+        {
+            using var club = new Club();
+            await club.EnterPack("farm");
+            club.Manager.DataSource.ChallengeTransferDataSources[0].Title = "Big words 10";
+            club.Manager.DataSource.ChallengeTransferDataSources.RemoveAt(1);
+            var screen = new StarClubChallengesControlViewModel(club.Manager, club.Audio, club.NavigationManager, club.Keyboard);
+
+            screen.Initialize();
+
+            var tiles = screen.Model.ItemGroups[0].Items.Cast<ChallengeTileItemTemplate>().ToList();
+            Assert.Equal(("", "Big words", "10"), (tiles[0].Title, tiles[0].SubTitle, tiles[0].SubTitleSecond));
+            Assert.Equal(("", "", ""), (tiles[1].Title, tiles[1].SubTitle, tiles[1].SubTitleSecond));
+        }
+
+        [Fact]
+        public async Task Challenges_CLearupThenInit_CountsTheWonOnce_AndCleanupAfterRemoveItemsDoesNothing()
+        {
+            using var club = new Club();
+            await club.EnterPack("farm");
+            club.Play("farm-1");
+            var model = new ChallengeDataSource(club.Manager);
+            model.Init();
+
+            model.CLearup();
+            model.Init();
+            Assert.Equal(1, model.CompletedChallengesCount);
+
+            model.RemoveItems();
+            model.Cleanup();
+            Assert.Null(model.ItemGroups);
+        }
+
+        [Fact]
         public async Task Challenges_AChallengeJustWonIsAnimatedOnce()
         {
             using var club = new Club();

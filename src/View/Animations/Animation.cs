@@ -137,7 +137,12 @@ namespace Torrarex.Win10.StarClub.View.Animations
             _rootElement.Children.Remove(_animRibbon);
             OnHalfAnimationCompleted();
 
-            StartAnimation("CollectedStarsSound", 100);
+            // StopAnimation skips the ribbon to its end, which still raises RibbonAppeared: the
+            // tile is told, but no stars and no sound start after a stop.
+            if (!_isStopped)
+            {
+                StartAnimation("CollectedStarsSound", 100);
+            }
         }
 
         private void CreateStarFlow(UIElement destination)
@@ -151,8 +156,8 @@ namespace Torrarex.Win10.StarClub.View.Animations
                                                          rectDestination.Top - _initPoint.Y + rectDestination.Height / 2);
 
             // An invisible 2x2 probe is placed at the centre offset and measured, so that the
-            // destination is read in the same window coordinates the stars use. The probe is never
-            // removed from the root grid.
+            // destination is read in the same window coordinates the stars use. Each probe is
+            // removed from the root grid once it has been measured.
             var rectTmp = new Rectangle { Width = 2, Height = 2, Opacity = 0 };
             _rootElement.Children.Add(rectTmp);
             var rectTmp2 = rectTmp;
@@ -160,6 +165,7 @@ namespace Torrarex.Win10.StarClub.View.Animations
             var destinationStarPosition = rectTmp.TransformToVisual(Window.Current.Content)
                                                  .TransformBounds(new Rect(0, 0, rectTmp.Width,
                                                                            rectTmp.Height));
+            _rootElement.Children.Remove(rectTmp);
 
             var rect = new Rectangle { Width = 2, Height = 2, Opacity = 0 };
             _rootElement.Children.Add(rect);
@@ -175,6 +181,7 @@ namespace Torrarex.Win10.StarClub.View.Animations
             
             var initStarPosition = rect.TransformToVisual(Window.Current.Content)
                                        .TransformBounds(new Rect(0, 0, rect.Width, rect.Height));
+            _rootElement.Children.Remove(rect);
 
             for (var i = 0; i <= StarGroupPair; i++)
             {
@@ -215,6 +222,7 @@ namespace Torrarex.Win10.StarClub.View.Animations
             var initStarPosition = rectTmp.TransformToVisual(Window.Current.Content)
                                                  .TransformBounds(new Rect(0, 0, rectTmp.Width,
                                                                            rectTmp.Height));
+            _rootElement.Children.Remove(rectTmp);
 
             var rect = new Rectangle { Width = 2, Height = 2, Opacity = 0 };
             _rootElement.Children.Add(rect);
@@ -231,6 +239,7 @@ namespace Torrarex.Win10.StarClub.View.Animations
             rect2.RenderTransform = new TranslateTransform { X = initPoint.X, Y = initPoint.Y };
             var destinationStarPosition = rect.TransformToVisual(Window.Current.Content)
                                                       .TransformBounds(new Rect(0, 0, rect.Width, rect.Height));
+            _rootElement.Children.Remove(rect);
 
             for (var i = 0; i <= StarGroupPair; i++)
             {

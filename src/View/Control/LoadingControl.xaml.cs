@@ -25,6 +25,8 @@ namespace Torrarex.Win10.StarClub.View.Control
             this.InitializeComponent();
 
             this.DataContext = this;
+            // The popup closes only after the fade storyboard finishes, so the fade stays visible.
+            HideState.Completed += (sender, o) => _popup.IsOpen = false;
         }
 
         public void Show()
@@ -45,11 +47,7 @@ namespace Torrarex.Win10.StarClub.View.Control
 
         public void Hide()
         {
-            // The popup closes only after the fade storyboard finishes, so the fade stays visible.
             HideState.Begin();
-
-            // A new Completed handler is attached on every Hide call and none is removed.
-            HideState.Completed += (sender, o) => _popup.IsOpen = false;
         }
     }
 }

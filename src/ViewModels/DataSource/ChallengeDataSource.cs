@@ -25,7 +25,7 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
         }
 
         /// <summary>
-        /// Each call adds another group to ItemGroups and never resets CompletedChallengesCount, so
+        /// Each call adds another group to ItemGroups and counts the completed challenges again, so
         /// call CLearup before calling this again.
         /// </summary>
         public void Init()
@@ -42,11 +42,11 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
                 var isChallengeCompleted =
                     _starClubManager.UserProgressService.IsChallengeCompleted(_starClubManager.WorldsSettingsService.ActiveWorld.Id, _starClubManager.WorldsSettingsService.ActivePack.Id, challenge.Id);
                 if (isChallengeCompleted) CompletedChallengesCount++;
-                // Falls back to an empty transfer object when no data matches, so the title
-                // parsing below still runs.
+                // Falls back to a transfer object with an empty title when no data matches, so the
+                // title parsing below still runs.
                 var transferDataSource = _starClubManager.DataSource.ChallengeTransferDataSources
                                              .FirstOrDefault(ct => ct.Id == challenge.ChallengeData.Id)
-                    ?? new Service.CommunicateData.ChallengeTransferDataSource();
+                    ?? new Service.CommunicateData.ChallengeTransferDataSource { Title = string.Empty };
 
                 var needNewLabelAnimation = false;
 
@@ -70,15 +70,15 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
 
                 // Title format is "Name: words... last". With "Forest: Big tree 3", Title becomes
                 // "Forest", SubTitle "Big tree" and SubTitleSecond "3". With no colon the index is
-                // -1, so the whole string becomes the subtitle part.
+                // -1, so Title is empty and the whole string becomes the subtitle part.
                 var splitIndex = transferDataSource.Title.IndexOf(":", StringComparison.Ordinal);
                 var subTitles = transferDataSource.Title.Substring(splitIndex + 1).Trim().Split(' ');
                 var subTitle = string.Empty;
                 var str = transferDataSource.Title.Substring(splitIndex + 1);
-                // Replace removes every occurrence of the last word, including ones inside earlier
-                // words, not only the final token.
+                // The last word goes to SubTitleSecond and the words before it to SubTitle; a single
+                // word stays in SubTitle.
                 if (subTitles != null && subTitles.Any())
-                    subTitle = str.Replace(subTitles[subTitles.Count() - 1], "").Trim();
+                    subTitle = subTitles.Count() >= 2 ? string.Join(" ", subTitles.Take(subTitles.Count() - 1)) : str.Trim();
 
                 var challengeTileItemTemplate = new ChallengeTileItemTemplate(challenge.Id)
                 {
@@ -90,7 +90,7 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
                         _starClubManager.Navigation.NavigateToGameplay(starClubChallenge);
                     },
                     BackgroundSourcePath = transferDataSource.BackgroundPath,
-                    Title = transferDataSource.Title.Substring(0, splitIndex).Trim(),
+                    Title = transferDataSource.Title.Substring(0, Math.Max(splitIndex, 0)).Trim(),
                     SubTitle = subTitle,
                     SubTitleSecond = subTitles != null && subTitles.Count() >= 2 ? subTitles[subTitles.Count() - 1].Trim() : string.Empty
                 };
@@ -131,6 +131,7 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
         public void CLearup()
         {
             ItemGroups.Clear();
+            CompletedChallengesCount = 0;
         }
     }
 }

@@ -178,7 +178,7 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
 
         public void Cleanup()
         {
-            ItemGroups.Clear();
+            ItemGroups?.Clear();
         }
 
         private string GetStarProgress(Pack pack)

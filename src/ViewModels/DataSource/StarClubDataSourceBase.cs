@@ -30,7 +30,7 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
         }
 
         /// <summary>
-        /// After this, Cleanup would throw because it dereferences ItemGroups without a null check.
+        /// After this, ItemGroups is null until the next AddGroup, and Cleanup has nothing to clear.
         /// </summary>
         public void RemoveItems()
         {
@@ -39,6 +39,11 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
 
         public virtual void Cleanup()
         {
+            if (ItemGroups == null)
+            {
+                return;
+            }
+
             // Each item is cleared before the groups are removed, while they are still reachable.
             var items = ItemGroups.SelectMany(group => group.Items);
             foreach (var item in items)

@@ -134,6 +134,14 @@ namespace Torrarex.Win10.StarClub.Tests.Helpers
         }
 
         /// <summary>
+        /// Opens a file of the player's local data with no sharing, as another process would.
+        /// </summary>
+        public FileStream LockProgress(string fileName)
+        {
+            return new FileStream(Path.Combine(_root, "local", Constants.StorageFolderFormat, fileName), FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+        }
+
+        /// <summary>
         /// Enters the club and opens a pack of the Animals world as the screens do.
         /// </summary>
         public async Task<Pack> EnterPack(string packId)
