@@ -112,7 +112,7 @@ namespace Torrarex.Win10.StarClub.Controls
             ItemsGridView.SetBinding(ItemsControl.ItemsPanelProperty, new Binding { Path = new PropertyPath("ItemsPanel"), Source = this });
 
             //fallback on resize
-            Window.Current.CoreWindow.SizeChanged += OnCoreWindowSizeChanged1;
+            Window.Current.CoreWindow.SizeChanged += OnCoreWindowSizeChangedSkipCrown;
         }
 
         private void OnLoaded(object sender, RoutedEventArgs e)
@@ -446,7 +446,7 @@ namespace Torrarex.Win10.StarClub.Controls
             StopAnimation();
         }
 
-        private void OnCoreWindowSizeChanged1(CoreWindow sender, WindowSizeChangedEventArgs args)
+        private void OnCoreWindowSizeChangedSkipCrown(CoreWindow sender, WindowSizeChangedEventArgs args)
         {
             if (_sprite != null && CrownAnimationWasStarted)
             {
