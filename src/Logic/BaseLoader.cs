@@ -13,7 +13,7 @@ namespace Torrarex.Win10.StarClub.Logic
         /// <summary>
         /// Every loader derived from this class reports under group 103.
         /// </summary>
-        protected override int GroupId => 103;
+        protected override int GroupId => StarClubManager.SCGroup;
 
         public BaseLoader(IGlobalStorage globalStorage, ICoreExceptionHelper coreExceptionHelper, ErrorService errorService) : base(globalStorage, coreExceptionHelper)
         {

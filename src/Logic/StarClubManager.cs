@@ -25,8 +25,8 @@ namespace Torrarex.Win10.StarClub.Logic
         private readonly ICoreExceptionHelper _coreExceptionHelper;
         private readonly WorldsLoader _worldsLoader;
         private readonly WorldLoader _worldLoader;
-        private const int SCGroup = 103;
-        private const int SCMainWorldId = 101;
+        internal const int SCGroup = 103;
+        internal const int SCMainWorldId = 101;
         private IUserDataManager userDataManager;
         private IGlobalStorage globalStorage;
         private ICoreExceptionHelper coreExceptionHelper;

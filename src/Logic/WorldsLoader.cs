@@ -19,7 +19,7 @@ namespace Torrarex.Win10.StarClub.Logic
         public async Task<Worlds> LoadAndValidateAsync(bool silent, Action<CoreException> failedCallback)
         {
             // The catalogue always loads with id 101 and key "Worlds".
-            return await LoadAndValidateWithErrorServiceAsync(101, "Worlds", silent, failedCallback);
+            return await LoadAndValidateWithErrorServiceAsync(StarClubManager.SCMainWorldId, "Worlds", silent, failedCallback);
         }
 
         protected override void Validate(Worlds data)

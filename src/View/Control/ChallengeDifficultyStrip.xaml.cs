@@ -28,7 +28,7 @@ namespace Torrarex.Win10.StarClub.View.Control
         /// With no challenge tile bound, the strip falls back to two stars rather than zero, so it
         /// stays visible in that case.
         /// </summary>
-        private int Difficulty => DataContext is ChallengeTileItemTemplate ? (DataContext as ChallengeTileItemTemplate).Difficulty : 2;
+        private int Difficulty => DataContext is ChallengeTileItemTemplate ? (DataContext as ChallengeTileItemTemplate).Difficulty : DifficultyTranslator.DefaultDifficulty;
 
         private readonly Uri _starImagePath = new Uri("ms-appx:///Torrarex.Win10.StarClub/Assets/difficultyStar.png");
 
