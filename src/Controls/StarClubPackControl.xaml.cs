@@ -512,8 +512,7 @@ namespace Torrarex.Win10.StarClub.Controls
             sprite.Visibility = Visibility.Collapsed;
             if (parent != null)
             {
-                var lockedItem = (LockedItem)parent;
-                lockedItem.StartFadeOut();
+                ((LockedItem)parent).StartFadeOut();
             }
         }
 

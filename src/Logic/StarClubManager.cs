@@ -188,14 +188,12 @@ namespace Torrarex.Win10.StarClub.Logic
 
         internal async Task<Models.Worlds> LoadWorldsAsync(bool silent, Action<Win10.Core.Errors.CoreException> failedCallback)
         {
-            var worlds = await _worldsLoader.LoadAndValidateAsync(silent, failedCallback);
-            return worlds;
+            return await _worldsLoader.LoadAndValidateAsync(silent, failedCallback);
         }
 
         internal async Task<World> LoadWorldAsync(int id, string key, Action<CoreException> failedCallback)
         {
-            var world = await _worldLoader.LoadAndValidateAsync(id, key, false, failedCallback);
-            return world;
+            return await _worldLoader.LoadAndValidateAsync(id, key, false, failedCallback);
         }
 
         /// <summary>
@@ -205,26 +203,22 @@ namespace Torrarex.Win10.StarClub.Logic
         {
             // Retries the storage lookup, using the club's own error header, image and message
             // handler for the error shown on failure.
-            var retriedPath = await _coreExceptionHelper.ExecuteWithRetry(
+            return await _coreExceptionHelper.ExecuteWithRetry(
                 () => _globalStorage.GetResourceReferenceAsync(SCGroup, SCMainWorldId, path),
                 ErrorService.CustomErrorHeader,
                 ErrorService.CustomErrorImageSrc,
                 null, null, 
                 ErrorService.CustomErrorMessagesHandler);
-
-            return retriedPath;
         }
 
         internal async Task<string> GetSCIconPath(int id, string path)
         {
-            var retriedPath = await _coreExceptionHelper.ExecuteWithRetry(
+            return await _coreExceptionHelper.ExecuteWithRetry(
                 () => _globalStorage.GetResourceReferenceAsync(SCGroup, id, path),
                 ErrorService.CustomErrorHeader,
                 ErrorService.CustomErrorImageSrc,
                 null, null, 
                 ErrorService.CustomErrorMessagesHandler);
-
-            return retriedPath;
         }
 
         private void OnNavigated(object sender, NavigatedEventArgs e)

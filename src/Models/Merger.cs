@@ -12,12 +12,11 @@ namespace Torrarex.Win10.StarClub.Models
 	{
 		public static UserProgress Merge(UserProgress localProgress, UserProgress globalProgress)
 		{
-			var userProgreess = new UserProgress
+			return new UserProgress
 			{
 				FueShowed = MergeFueShowed(localProgress.FueShowed, globalProgress.FueShowed),
 				Worlds = MergeWorlds(localProgress.Worlds, globalProgress.Worlds)
 			};
-			return userProgreess;
 		}
 
 		private static SortedSet<string> MergeFueShowed(IEnumerable<string> localProgress, IEnumerable<string> globalProgress)

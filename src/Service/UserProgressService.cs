@@ -630,11 +630,10 @@ namespace Torrarex.Win10.StarClub.Service
 
         public List<FlowFileDescription> GetFiles()
         {
-            var res = new List<FlowFileDescription>
+            return new List<FlowFileDescription>
             {
                 {new FlowFileDescription(Constants.StorageFolderFormat, $"{Constants.UserProgressFilename}{Constants.ArkArchiveExtention}", typeof(UserProgress))}
             };
-            return res;
         }
 
         /// <summary>

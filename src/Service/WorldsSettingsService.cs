@@ -179,9 +179,7 @@ namespace Torrarex.Win10.StarClub.Service
 
         private async Task<Worlds> GetWorlds(bool silent)
         {
-            var worlds = await _starClubManager.LoadWorldsAsync(silent, FailedLoadStarClubWorlds);
-
-            return worlds;
+            return await _starClubManager.LoadWorldsAsync(silent, FailedLoadStarClubWorlds);
         }
 
         private void FailedLoadStarClubWorlds(CoreException obj)
@@ -190,8 +188,7 @@ namespace Torrarex.Win10.StarClub.Service
 
         private async Task<World> GetSingleWorld(int worldId, string worldKey)
         {
-            var world = await _starClubManager.LoadWorldAsync(worldId, worldKey, null);
-            return world;
+            return await _starClubManager.LoadWorldAsync(worldId, worldKey, null);
         }
 
         /// <summary>
@@ -225,8 +222,7 @@ namespace Torrarex.Win10.StarClub.Service
             if (string.IsNullOrEmpty(world.ImgPath))            //handle case of no image
                 return @"ms-appx:///Torrarex.Win10.StarClub/Assets/collection_grey.png";
 
-            var result = await _starClubManager.GetSCIconPath(Path.Combine(Constants.WorldFolder, world.ImgPath));
-            return result;
+            return await _starClubManager.GetSCIconPath(Path.Combine(Constants.WorldFolder, world.ImgPath));
         }
 
 
@@ -237,10 +233,9 @@ namespace Torrarex.Win10.StarClub.Service
 
             // The pack image path is relative to a folder named after the world file without its
             // extension.
-            var result = await _starClubManager.GetSCIconPath(world.WorldId,
-                                                              Path.Combine(world.FileName.Replace(Constants.JsFileExtention, string.Empty),
-                                                              pack.ImgPath));
-            return result;
+            return await _starClubManager.GetSCIconPath(world.WorldId,
+                                                        Path.Combine(world.FileName.Replace(Constants.JsFileExtention, string.Empty),
+                                                        pack.ImgPath));
         }
 
     }

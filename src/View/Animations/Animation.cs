@@ -94,9 +94,6 @@ namespace Torrarex.Win10.StarClub.View.Animations
             _type = AnimationType.EarningAnimation;
             _tile = tile;
 
-            // ReSharper disable once UnusedVariable
-            var cc = _tile.TransformToVisual(Window.Current.Content);
-
             _animRibbon = new AnimatedRibbon(StarClubManager);
             _rootElement.Children.Add(_animRibbon);
 
@@ -160,8 +157,7 @@ namespace Torrarex.Win10.StarClub.View.Animations
             // removed from the root grid once it has been measured.
             var rectTmp = new Rectangle { Width = 2, Height = 2, Opacity = 0 };
             _rootElement.Children.Add(rectTmp);
-            var rectTmp2 = rectTmp;
-            rectTmp2.RenderTransform = new TranslateTransform { X = initialPoint.X, Y = initialPoint.Y };
+            rectTmp.RenderTransform = new TranslateTransform { X = initialPoint.X, Y = initialPoint.Y };
             var destinationStarPosition = rectTmp.TransformToVisual(Window.Current.Content)
                                                  .TransformBounds(new Rect(0, 0, rectTmp.Width,
                                                                            rectTmp.Height));
@@ -176,8 +172,7 @@ namespace Torrarex.Win10.StarClub.View.Animations
                                       startCoord.Top - _initPoint.Y +
                                       startCoord.Height / 2 - StarShift * scaleY);
 
-            var rect2 = rect;
-            rect2.RenderTransform = new TranslateTransform { X = initPoint.X, Y = initPoint.Y };
+            rect.RenderTransform = new TranslateTransform { X = initPoint.X, Y = initPoint.Y };
             
             var initStarPosition = rect.TransformToVisual(Window.Current.Content)
                                        .TransformBounds(new Rect(0, 0, rect.Width, rect.Height));
@@ -217,8 +212,7 @@ namespace Torrarex.Win10.StarClub.View.Animations
 
             var rectTmp = new Rectangle { Width = 2, Height = 2, Opacity = 0 };
             _rootElement.Children.Add(rectTmp);
-            var rectTmp2 = rectTmp;
-            rectTmp2.RenderTransform = new TranslateTransform { X = initialPoint.X, Y = initialPoint.Y };
+            rectTmp.RenderTransform = new TranslateTransform { X = initialPoint.X, Y = initialPoint.Y };
             var initStarPosition = rectTmp.TransformToVisual(Window.Current.Content)
                                                  .TransformBounds(new Rect(0, 0, rectTmp.Width,
                                                                            rectTmp.Height));
@@ -235,8 +229,7 @@ namespace Torrarex.Win10.StarClub.View.Animations
                                       startCoord.Top - _initPoint.Y +
                                       startCoord.Height / 2 - StarShift * scaleY);
 
-            var rect2 = rect;
-            rect2.RenderTransform = new TranslateTransform { X = initPoint.X, Y = initPoint.Y };
+            rect.RenderTransform = new TranslateTransform { X = initPoint.X, Y = initPoint.Y };
             var destinationStarPosition = rect.TransformToVisual(Window.Current.Content)
                                                       .TransformBounds(new Rect(0, 0, rect.Width, rect.Height));
             _rootElement.Children.Remove(rect);

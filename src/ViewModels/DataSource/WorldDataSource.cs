@@ -190,7 +190,6 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
                     ((SetItemTemplate)tileInGroupToRemove).CanBeOpened = false;
 
                     _starClubManager.WorldsSettingsService.SetActiveWorldBySettings(world.FileName);
-                    var activeWorld = _starClubManager.WorldsSettingsService.ActiveWorld;
 
                     return;
                 }
