@@ -154,8 +154,8 @@ namespace Torrarex.Win10.StarClub.Controls
             var parent = (Grid)_earnedItems[r];
             // Only tiles whose template holds a child named "crownSpark" sparkle; the others are
             // skipped silently.
-            var sparck = parent.FindChild<SpriteAnimator>("crownSpark");
-            sparck?.Start();
+            var spark = parent.FindChild<SpriteAnimator>("crownSpark");
+            spark?.Start();
         }
 
         #region Event Handlers

@@ -141,7 +141,7 @@ namespace Torrarex.Win10.StarClub.Models
 
 			foreach (var localChallenge in localPack.Challenges)
 			{
-				var globalChallenge = globalPack.Challenges.Find(challange => challange.Id == localChallenge.Id);
+				var globalChallenge = globalPack.Challenges.Find(challenge => challenge.Id == localChallenge.Id);
 				if (globalChallenge != null)
 				{
 					// Win and lose counts take the higher of the two sides, so merging twice does

@@ -92,7 +92,7 @@ namespace Torrarex.Win10.StarClub.Service
             var completedChallenges = _userProgress.Worlds
                 .SelectMany(world => world.Packs)
                 .SelectMany(p => p.Challenges)
-                .Count(challage => challage.State == State.Completed);
+                .Count(challenge => challenge.State == State.Completed);
 
             // The total comes from the world settings. When it is zero, the challenges the user
             // has started are used instead, and zero challenges gives a rate of 0 rather than a
@@ -196,7 +196,7 @@ namespace Torrarex.Win10.StarClub.Service
             return _userProgress.Worlds
                 .SelectMany(world => world.Packs)
                 .SelectMany(pack => pack.Challenges)
-                .Count(challage => challage.State == State.Completed);
+                .Count(challenge => challenge.State == State.Completed);
         }
 
         public int GetUnlockedByUserWorldsCount()
@@ -249,8 +249,8 @@ namespace Torrarex.Win10.StarClub.Service
             {
                 worldStars +=
                     world.Packs.SelectMany(pack => pack.Challenges)
-                        .Where(challange => challange.State == State.Completed)
-                        .Sum(challange => challange.Difficulty);
+                        .Where(challenge => challenge.State == State.Completed)
+                        .Sum(challenge => challenge.Difficulty);
             }
             return worldStars;
         }

@@ -148,9 +148,9 @@ namespace Torrarex.Win10.StarClub.Service
             // a NullReferenceException; callers must pass an id from ActiveWorld.Packs.
             ActivePack = ActiveWorld.Packs.FirstOrDefault(p => p.Id == id);
 
-            var Challenges = ActivePack.Challenges.Select((challenge) => { return challenge.ChallengeData; }).ToList();
+            var challenges = ActivePack.Challenges.Select((challenge) => { return challenge.ChallengeData; }).ToList();
             // Subscribers receive only the ChallengeData of each challenge, in the pack's order.
-            _starClubManager.CallPackSelectedEvent(Challenges);
+            _starClubManager.CallPackSelectedEvent(challenges);
         }
 
         /// <summary>
@@ -170,10 +170,10 @@ namespace Torrarex.Win10.StarClub.Service
         {
             // TrySetResult tolerates the event firing more than once. The handler is removed once
             // the wait is over.
-            var complition = new TaskCompletionSource<bool>();
-            EventHandler<StarClubDataLoadedEventArgs> handler = (sender, args) => complition.TrySetResult(true);
+            var completion = new TaskCompletionSource<bool>();
+            EventHandler<StarClubDataLoadedEventArgs> handler = (sender, args) => completion.TrySetResult(true);
             WorldDataLoaded += handler;
-            await complition.Task;
+            await completion.Task;
             WorldDataLoaded -= handler;
         }
 

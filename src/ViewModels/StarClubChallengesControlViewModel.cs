@@ -69,13 +69,13 @@ namespace Torrarex.Win10.StarClub.ViewModels
             var name = CoreLocalizationManager.Instance.GetLocalizedString(Pack.Name);
             // When the lookup returns NoText the raw pack name is used; otherwise the
             // "[PackDataSet]" marker and trailing spaces are removed.
-            var loclizedName = string.Equals(LocalizationManagerBase.NoText, name, StringComparison.Ordinal) ? Pack.Name : name.Replace("[PackDataSet]", string.Empty).TrimEnd();
+            var localizedName = string.Equals(LocalizationManagerBase.NoText, name, StringComparison.Ordinal) ? Pack.Name : name.Replace("[PackDataSet]", string.Empty).TrimEnd();
             if (!IsNullOrEmpty(Pack.DigitNamePack))
             {
                 // A non-empty DigitNamePack is appended after a space, as in "Forest 2".
-                loclizedName = Format(CultureInfo.CurrentCulture, "{0} {1}", loclizedName, Pack.DigitNamePack);
+                localizedName = Format(CultureInfo.CurrentCulture, "{0} {1}", localizedName, Pack.DigitNamePack);
             }
-            return loclizedName;
+            return localizedName;
         }
 
         private string GetStarProgress()

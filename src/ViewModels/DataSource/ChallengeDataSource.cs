@@ -74,11 +74,11 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
                 var splitIndex = transferDataSource.Title.IndexOf(":", StringComparison.Ordinal);
                 var subTitles = transferDataSource.Title.Substring(splitIndex + 1).Trim().Split(' ');
                 var subTitle = string.Empty;
-                var str = transferDataSource.Title.Substring(splitIndex + 1);
+                var titleAfterColon = transferDataSource.Title.Substring(splitIndex + 1);
                 // The last word goes to SubTitleSecond and the words before it to SubTitle; a single
                 // word stays in SubTitle.
                 if (subTitles != null && subTitles.Any())
-                    subTitle = subTitles.Count() >= 2 ? string.Join(" ", subTitles.Take(subTitles.Count() - 1)) : str.Trim();
+                    subTitle = subTitles.Count() >= 2 ? string.Join(" ", subTitles.Take(subTitles.Count() - 1)) : titleAfterColon.Trim();
 
                 var challengeTileItemTemplate = new ChallengeTileItemTemplate(challenge.Id)
                 {

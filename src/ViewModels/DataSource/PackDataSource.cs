@@ -152,9 +152,9 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
             {
                 // The shortfall is the price minus the current star total, for example a price of
                 // 30 with 12 stars shows 18.
-                var unstarredStarsCout = (pack.PriceOfUnlocking - _starClubManager.UserProgressService.GetStarsProgress()).ToString(CultureInfo.CurrentCulture);
+                var remainingStars = (pack.PriceOfUnlocking - _starClubManager.UserProgressService.GetStarsProgress()).ToString(CultureInfo.CurrentCulture);
                 ErrorService.ShowDialogUserNavigationMistake(CoreLocalizationManager.Instance.GetLocalizedString("NotificationLockTile")
-                    .Replace("[StarsRemaningValue]", unstarredStarsCout).Replace("[DataSet]", CoreLocalizationManager.Instance.GetLocalizedString("PackDataSet")), ShowFlyoutAction);
+                    .Replace("[StarsRemaningValue]", remainingStars).Replace("[DataSet]", CoreLocalizationManager.Instance.GetLocalizedString("PackDataSet")), ShowFlyoutAction);
             }
         }
 

@@ -199,10 +199,10 @@ namespace Torrarex.Win10.StarClub.ViewModels.DataSource
             {
                 // Remaining stars equal the price minus total stars across all worlds, not stars
                 // in this world; e.g. price 50 and 35 stars gives "15".
-                var interstarAmount = (world.PriceOfUnlocking - _starClubManager.UserProgressService.GetStarsProgress()).ToString(CultureInfo.CurrentCulture);
+                var remainingStars = (world.PriceOfUnlocking - _starClubManager.UserProgressService.GetStarsProgress()).ToString(CultureInfo.CurrentCulture);
 
                 ErrorService.ShowDialogUserNavigationMistake(CoreLocalizationManager.Instance.GetLocalizedString("NotificationLockTile")
-                                                                                  .Replace("[StarsRemaningValue]", interstarAmount)
+                                                                                  .Replace("[StarsRemaningValue]", remainingStars)
                                                                                   .Replace("[DataSet]", CoreLocalizationManager.Instance.GetLocalizedString("CollectionDataSet")), ShowFlyoutAction);
             }
         }
