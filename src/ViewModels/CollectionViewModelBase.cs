@@ -15,7 +15,7 @@ namespace Torrarex.Win10.StarClub.ViewModels
     /// </summary>
     public class CollectionViewModelBase : NavigationAwareViewModelBase
     {
-        #region region Properties
+        #region Properties
 
         /// <summary>
         /// Audio manager instance. Could be hard null due to app lifecycle edge cases.
